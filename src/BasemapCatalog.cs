@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using WELNEVEL.SystemEx.Extension.StringExtensions;
+using WELNEVEL.SystemEx.Extension.ObjectExtensions;
 using ThinkGeo.MapSuite.Core;
 using ThinkGeo.MapSuite.WpfDesktopEdition;
 

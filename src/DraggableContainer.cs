@@ -7,6 +7,7 @@ using System.Windows.Media.Animation;
 using ThinkGeo.MapSuite.Core;
 using ThinkGeo.MapSuite.WpfDesktopEdition;
 using WELNEVEL.MapSuiteEx.ProjectionExtensions;
+using WELNEVEL.SystemEx.Extension.ObjectExtensions;
 
 namespace WELNEVEL.MapSuiteEx
 {

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using ThinkGeo.MapSuite.Core;
 using ThinkGeo.MapSuite.WpfDesktopEdition;
 using WELNEVEL.MapSuiteEx.ProjectionExtensions;
+using WELNEVEL.SystemEx.Extension.ObjectExtensions;
 
 namespace WELNEVEL.MapSuiteEx
 {

@@ -7,8 +7,8 @@ namespace WELNEVEL.MapSuiteEx
     {
         /// <summary>
         /// Gets the angle in degrees of point2 as seen from point1.
-        /// When point2 lies to the right of point1 the angle is 90 + atan (in degrees),
-        /// when it lies to the left the angle is 270 + atan, where atan is the arc tangent
+        /// When point2 lies to the right of point1 the angle is 90 - atan (in degrees),
+        /// when it lies to the left the angle is 270 - atan, where atan is the arc tangent
         /// of the slope between the points. On a vertical line the angle is 0 when point2
         /// is above point1 and 180 when it is below.
         /// </summary>
@@ -24,15 +24,15 @@ namespace WELNEVEL.MapSuiteEx
 
             double atan = Math.Atan(x2x1ProportionOriginal);
 
-            // Example: point2 at (1,1) from the origin gives atan 45 degrees and an angle of 135.
-            // Results fall in the range 0 to 360.
+            // Example: point2 at (1,1) from the origin gives atan 45 degrees and an angle of 45.
+            // Results are compass bearings from 0 (up) clockwise, in the range 0 to 360.
             if (point2.X > point1.X)
             {
-                angle = 90 + atan * (180 / Math.PI);
+                angle = 90 - atan * (180 / Math.PI);
             }
             else if (point2.X < point1.X)
             {
-                angle = 270 + atan * (180 / Math.PI);
+                angle = 270 - atan * (180 / Math.PI);
             }
             else
             {
