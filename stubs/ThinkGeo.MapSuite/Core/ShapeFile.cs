@@ -13,6 +13,7 @@ using System.Text;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO.Esri;
 using NetTopologySuite.IO.Esri.Dbf.Fields;
+using NetTopologySuite.IO.Esri.Shapefiles.Readers;
 using NetTopologySuite.IO.Esri.Shapefiles.Writers;
 
 namespace ThinkGeo.MapSuite.Core
@@ -123,7 +124,9 @@ namespace ThinkGeo.MapSuite.Core
         public void Open()
         {
             _features = new List<Feature>();
-            using (var reader = Shapefile.OpenRead(_shapePathFilename))
+            // Each read gets its own options: the reader keeps per-file state on them, and the
+            // library's shared default would be written by every reader at once.
+            using (var reader = Shapefile.OpenRead(_shapePathFilename, new ShapefileReaderOptions()))
             {
                 _shapeType = reader.ShapeType;
                 _fields = reader.Fields.ToArray();
