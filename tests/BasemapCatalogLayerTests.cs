@@ -7,27 +7,21 @@ using Xunit;
 
 namespace WELNEVEL.MapSuiteEx.Tests
 {
-    public sealed class BasemapCatalogLayerTests : IDisposable
+    public sealed class BasemapCatalogLayerTests : TemporaryFolderTest
     {
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
         private readonly BasemapCatalogLayer _layer;
 
         public BasemapCatalogLayerTests()
         {
-            Painting.SaveRaster(_folder, "a", 0, 0, Color.Blue);
-            Painting.SaveRaster(_folder, "b", 1000, 0, Color.Blue);
-            BasemapCatalogItem.WriteToFile(ShpBasemapCatalogTests.Item("A", 0, 0, 100, 100, 4000, "a", "", "MAP-A", "a.tif"), Path.Combine(_folder, "a.xml"));
-            BasemapCatalogItem.WriteToFile(ShpBasemapCatalogTests.Item("B", 1000, 0, 1100, 100, 4000, "b", "", "MAP-B", "b.tif"), Path.Combine(_folder, "b.xml"));
-            BasemapCatalogItem.WriteToFile(ShpBasemapCatalogTests.Item("C", 2000, 0, 2100, 100, 4000, "c", "", "MAP-C", "missing.tif"), Path.Combine(_folder, "c.xml"));
-            var catalogFile = Path.Combine(_folder, "catalog.shp");
-            ShpBasemapCatalog.BuildCatalogFile(catalogFile, _folder, true);
+            Painting.SaveRaster(Folder, "a", 0, 0, Color.Blue);
+            Painting.SaveRaster(Folder, "b", 1000, 0, Color.Blue);
+            BasemapCatalogItem.WriteToFile(ShpBasemapCatalogTests.Item("A", 0, 0, 100, 100, 4000, "a", "", "MAP-A", "a.tif"), Path.Combine(Folder, "a.xml"));
+            BasemapCatalogItem.WriteToFile(ShpBasemapCatalogTests.Item("B", 1000, 0, 1100, 100, 4000, "b", "", "MAP-B", "b.tif"), Path.Combine(Folder, "b.xml"));
+            BasemapCatalogItem.WriteToFile(ShpBasemapCatalogTests.Item("C", 2000, 0, 2100, 100, 4000, "c", "", "MAP-C", "missing.tif"), Path.Combine(Folder, "c.xml"));
+            var catalogFile = Path.Combine(Folder, "catalog.shp");
+            ShpBasemapCatalog.BuildCatalogFile(catalogFile, Folder, true);
             _layer = new BasemapCatalogLayer(catalogFile);
             _layer.Open();
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
         }
 
         private Bitmap Draw(RectangleShape extent, GeoCanvas canvas = null)
@@ -57,7 +51,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
             var overA = new RectangleShape(0, 100, 100, 0);
             Assert.True(Painting.IsBlue(Draw(overA).GetPixel(50, 50)));
 
-            Painting.SaveRaster(_folder, "a", 0, 0, Color.Green);
+            Painting.SaveRaster(Folder, "a", 0, 0, Color.Green);
             Assert.True(Painting.IsBlue(Draw(overA).GetPixel(50, 50)));
 
             Draw(new RectangleShape(1000, 100, 1100, 0));

@@ -9,6 +9,19 @@ using ThinkGeo.MapSuite.Core;
 namespace WELNEVEL.MapSuiteEx.Tests
 {
     /// <summary>
+    /// A test that works in its own temporary folder, deleted afterwards.
+    /// </summary>
+    public abstract class TemporaryFolderTest : IDisposable
+    {
+        protected readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    /// <summary>
     /// Test pictures: GeoTIFF files with world files, and drawing on a white GdiPlusGeoCanvas.
     /// </summary>
     internal static class Painting

@@ -8,14 +8,8 @@ using Xunit;
 
 namespace WELNEVEL.MapSuiteEx.Tests
 {
-    public sealed class RasterTests : IDisposable
+    public sealed class RasterTests : TemporaryFolderTest
     {
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
 
         [Theory]
         [InlineData("a.ecw", typeof(EcwRasterLayer))]
@@ -49,9 +43,9 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void BuildCatalogFileFromImagesTakesRegionsFromRasters()
         {
-            Painting.SaveRaster(_folder, "north", 200, 300, Color.Blue);
-            var catalogFile = Path.Combine(_folder, "catalog.shp");
-            ShpBasemapCatalog.BuildCatalogFileFromImages(catalogFile, _folder);
+            Painting.SaveRaster(Folder, "north", 200, 300, Color.Blue);
+            var catalogFile = Path.Combine(Folder, "catalog.shp");
+            ShpBasemapCatalog.BuildCatalogFileFromImages(catalogFile, Folder);
             var item = new ShpBasemapCatalog(catalogFile).FindAll().Single();
             Assert.Equal("north", item.ImageId);
             Assert.Equal("north.tif", item.ImageFileName);
@@ -63,9 +57,9 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void ThumbnailNeedsTheImageAndAMatchingHash()
         {
-            var image = Painting.SaveRaster(_folder, "a", 0, 0, Color.Blue);
+            var image = Painting.SaveRaster(Folder, "a", 0, 0, Color.Blue);
             File.WriteAllText(image + ".thumb", "thumbnail");
-            var catalog = new ShpBasemapCatalog(Path.Combine(_folder, "catalog.shp"));
+            var catalog = new ShpBasemapCatalog(Path.Combine(Folder, "catalog.shp"));
             var item = new BasemapCatalogItem { ImageFileName = "a.tif", ImageHash = HashUtils.GetMD5AsString(image) };
             Assert.Equal(new Uri("file:///" + image + ".thumb"), catalog.GetThumbnail(item));
 
@@ -79,7 +73,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void RotatedRasterIsTurnedByTheProjectionAngle()
         {
-            var layer = new RotatedRasterLayer(RasterLayerFactory.Create(Painting.SaveRaster(_folder, "a", 0, 0, Color.Blue)));
+            var layer = new RotatedRasterLayer(RasterLayerFactory.Create(Painting.SaveRaster(Folder, "a", 0, 0, Color.Blue)));
             layer.Projection = new RotationProjection { Angle = 90 };
             layer.Open();
             // Turned a quarter counter-clockwise round (0, 0), the raster covers (-100..0, 0..100)

@@ -11,28 +11,22 @@ namespace WELNEVEL.MapSuiteEx.Tests
     /// Each test builds a catalogue in a temporary folder: descriptors in src/, the catalogue in
     /// cat/catalog.shp.
     /// </summary>
-    public sealed class ShpBasemapCatalogTests : IDisposable
+    public sealed class ShpBasemapCatalogTests : TemporaryFolderTest
     {
-        private readonly string _root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         private readonly string _source;
         private readonly string _catalogFile;
         private readonly ShpBasemapCatalog _catalog;
 
         public ShpBasemapCatalogTests()
         {
-            _source = Directory.CreateDirectory(Path.Combine(_root, "src")).FullName;
-            _catalogFile = Path.Combine(Directory.CreateDirectory(Path.Combine(_root, "cat")).FullName, "catalog.shp");
+            _source = Directory.CreateDirectory(Path.Combine(Folder, "src")).FullName;
+            _catalogFile = Path.Combine(Directory.CreateDirectory(Path.Combine(Folder, "cat")).FullName, "catalog.shp");
             Describe("A", 0, 0, 100, 100, 10000, "Harbour", "north pier", "MAP-A", "img/a.tif");
             Describe("B", 50, 50, 200, 200, 50000, "Bay", "deep water", "MAP-B", "b.tif");
             Describe("C", 1000, 1000, 1100, 1100, 2000, "Küste", "cape", "MAP-C", "/data/c.tif");
             Describe("D", 80, 80, 300, 300, 4000, "Dock", "east quay", "MAP-D", "d.tif");
             ShpBasemapCatalog.BuildCatalogFile(_catalogFile, _source, true);
             _catalog = new ShpBasemapCatalog(_catalogFile);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_root, true);
         }
 
         internal static BasemapCatalogItem Item(string id, double left, double bottom, double right, double top, double scale, string name, string description, string mapId, string file)
@@ -93,7 +87,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void BuildCatalogFileOfAMissingFolderThrows()
         {
-            Assert.Throws<DirectoryNotFoundException>(() => ShpBasemapCatalog.BuildCatalogFile(_catalogFile, Path.Combine(_root, "none"), true));
+            Assert.Throws<DirectoryNotFoundException>(() => ShpBasemapCatalog.BuildCatalogFile(_catalogFile, Path.Combine(Folder, "none"), true));
         }
 
         [Fact]
@@ -183,8 +177,8 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void ExpandImageFileNameReadsVariablesAndTheCatalogueFolder()
         {
-            Environment.SetEnvironmentVariable("MAPSUITEEX_TEST_DIR", _root);
-            Assert.Equal(Path.Combine(_root, "x.tif"), _catalog.ExpandImageFileName(Path.Combine("%MAPSUITEEX_TEST_DIR%", "x.tif")));
+            Environment.SetEnvironmentVariable("MAPSUITEEX_TEST_DIR", Folder);
+            Assert.Equal(Path.Combine(Folder, "x.tif"), _catalog.ExpandImageFileName(Path.Combine("%MAPSUITEEX_TEST_DIR%", "x.tif")));
             var stored = Get("A").ImageFileName;
             Assert.Equal(Path.Combine(_source, "img", "a.tif"), Path.GetFullPath(_catalog.ExpandImageFileName(stored)));
         }

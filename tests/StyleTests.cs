@@ -8,14 +8,8 @@ using Xunit;
 
 namespace WELNEVEL.MapSuiteEx.Tests
 {
-    public sealed class StyleTests : IDisposable
+    public sealed class StyleTests : TemporaryFolderTest
     {
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
 
         private static Feature Ship(double x, double y, string course)
         {
@@ -51,7 +45,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void RealSizePictureWidthFollowsTheExtent()
         {
-            var style = new ImageRealSizeStyle(new GeoImage(Painting.SaveBowUpPicture(_folder, 10, 10)), GeographyUnit.Meter, 40, 40, DistanceUnit.Meter, 0, "Course");
+            var style = new ImageRealSizeStyle(new GeoImage(Painting.SaveBowUpPicture(Folder, 10, 10)), GeographyUnit.Meter, 40, 40, DistanceUnit.Meter, 0, "Course");
             Func<double, int> width = size =>
             {
                 var bitmap = Draw(style, new RectangleShape(0, size, size, 0), Ship(size / 2, size / 2, "0"));
@@ -66,7 +60,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void OwnShipPictureWithCourse90TurnsItsBowEast()
         {
-            var style = new OwnShipRealSizeStyle(Painting.SaveBowUpPicture(_folder, 10, 40), GeographyUnit.Meter, 10, 40, DistanceUnit.Meter, 0, "Course");
+            var style = new OwnShipRealSizeStyle(Painting.SaveBowUpPicture(Folder, 10, 40), GeographyUnit.Meter, 10, 40, DistanceUnit.Meter, 0, "Course");
             var bitmap = Draw(style, new RectangleShape(0, 100, 100, 0), Ship(50, 50, "90"));
             Assert.True(Painting.IsRed(bitmap.GetPixel(65, 53)));
             Assert.True(Painting.IsBlue(bitmap.GetPixel(35, 53)));
@@ -76,7 +70,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
         [Fact]
         public void StylesSkipFeaturesThatAreNotPointsAndAskForTheAngleColumn()
         {
-            var picture = Painting.SaveBowUpPicture(_folder, 10, 10);
+            var picture = Painting.SaveBowUpPicture(Folder, 10, 10);
             var styles = new Style[]
             {
                 new OwnShipStyle(),
