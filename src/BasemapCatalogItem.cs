@@ -154,19 +154,19 @@ namespace WELNEVEL.MapSuiteEx
         {
            
 
-            return IsStringMissing(MapId) ? ATranslator<TH>.Localise("validation_mandatory_field") : null;
+            return IsStringMissing(MapId) ? string.Format(ATranslator<TH>.Localise("validation_mandatory_field"), "MapId") : null;
         }
         private string ValidateImageFileName()
         {
             
 
-            return IsStringMissing(ImageFileName) ? ATranslator<TH>.Localise("validation_mandatory_field") : null;
+            return IsStringMissing(ImageFileName) ? string.Format(ATranslator<TH>.Localise("validation_mandatory_field"), "ImageFileName") : null;
         }
         private string ValidateImageId()
         {
 
 
-            return IsStringMissing(ImageId) ? ATranslator<TH>.Localise("validation_mandatory_field") : null;
+            return IsStringMissing(ImageId) ? string.Format(ATranslator<TH>.Localise("validation_mandatory_field"), "ImageId") : null;
         }
         private string ValidateRegionWkt()
         {

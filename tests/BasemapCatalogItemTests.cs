@@ -54,7 +54,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
             Assert.Null(errors["MapId"]);
             item.ImageFileName = "";
             item.RegionWkt = "POLYGON ((100 100, 120";
-            Assert.Equal("{0} cannot be blank.", errors["ImageFileName"]);
+            Assert.Equal("ImageFileName cannot be blank.", errors["ImageFileName"]);
             Assert.Equal("Invalid Well Known Text Format. Format should be like POLYGON ((100 100, 120 120, 150 150)).", errors["RegionWkt"]);
         }
 
