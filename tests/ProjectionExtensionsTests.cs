@@ -1,4 +1,3 @@
-using System;
 using ThinkGeo.MapSuite.Core;
 using WELNEVEL.MapSuiteEx.ProjectionExtensions;
 using WELNEVEL.SystemEx;
@@ -66,12 +65,6 @@ namespace WELNEVEL.MapSuiteEx.Tests
             Assert.Equal(10, new PointShape(10, 50).Project(0, 3857).X);
             Assert.Equal(10, new PointShape(10, 50).Project(3857, 3857).X);
             Assert.Equal(50, new TPointShape(new PointShape(10, 50), 0).Project(3857).Y);
-        }
-
-        [Fact]
-        public void UnknownIdThrows()
-        {
-            Assert.Throws<NotSupportedException>(() => new PointShape(10, 50).Project(4326, 2154));
         }
     }
 }

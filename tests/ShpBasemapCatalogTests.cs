@@ -21,7 +21,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
         {
             _source = Directory.CreateDirectory(Path.Combine(Folder, "src")).FullName;
             _catalogFile = Path.Combine(Directory.CreateDirectory(Path.Combine(Folder, "cat")).FullName, "catalog.shp");
-            Describe("A", 0, 0, 100, 100, 10000, "Harbour", "north pier", "MAP-A", "img/a.tif");
+            Describe("A", 0, 0, 100, 100, 12345.678, "Harbour", "north pier", "MAP-A", "img/a.tif");
             Describe("B", 50, 50, 200, 200, 50000, "Bay", "deep water", "MAP-B", "b.tif");
             Describe("C", 1000, 1000, 1100, 1100, 2000, "Küste", "cape", "MAP-C", "/data/c.tif");
             Describe("D", 80, 80, 300, 300, 4000, "Dock", "east quay", "MAP-D", "d.tif");
@@ -66,7 +66,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
             Assert.Equal("Harbour", a.ImageName);
             Assert.Equal("north pier", a.ImageDescription);
             Assert.Equal("MAP-A", a.MapId);
-            Assert.Equal(10000, a.MapScale);
+            Assert.Equal(12345.678, a.MapScale);
             Assert.Equal("", a.ImageHash);
             Assert.Equal(Path.Combine("..", "src", "img", "a.tif"), a.ImageFileName);
             Assert.Equal("/data/c.tif", Get("C").ImageFileName);
@@ -97,7 +97,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
             Assert.Empty(_catalog.Find(extent, 15000, true));
             _catalog.LowScaleRangeFactor = 2;
             _catalog.HighScaleRangeFactor = 2;
-            // A: 5000..20000 holds 15000; B: 25000..100000 is above it; D: 2000..8000 below it.
+            // A: 6172.839..24691.356 holds 15000; B: 25000..100000 is above it; D: 2000..8000 below it.
             Assert.Equal("A", Ids(_catalog.Find(extent, 15000, true)));
         }
 
@@ -154,14 +154,14 @@ namespace WELNEVEL.MapSuiteEx.Tests
             _catalog.AddBasemapCatalogueItem(Item("E", 5, 5, 6, 6, 100, "Eel", "e", "MAP-E", "e.tif"));
             Assert.Equal(5, _catalog.FindAll().Count());
 
-            var replacement = Item("A", 500, 500, 600, 600, 7000, "New", "new desc", "MAP-N", "n.tif");
+            var replacement = Item("A", 500, 500, 600, 600, 7000.125, "New", "new desc", "MAP-N", "n.tif");
             replacement.ImageHash = "HASH";
             replacement.ImageSRS = 4326;
             replacement.UnitsSRS = 3857;
             _catalog.AddBasemapCatalogueItem(replacement);
             Assert.Equal(5, _catalog.FindAll().Count());
             var a = Get("A");
-            Assert.Equal(new object[] { "New", "new desc", "MAP-N", "n.tif", "HASH", 4326, 3857, 7000.0 },
+            Assert.Equal(new object[] { "New", "new desc", "MAP-N", "n.tif", "HASH", 4326, 3857, 7000.125 },
                 new object[] { a.ImageName, a.ImageDescription, a.MapId, a.ImageFileName, a.ImageHash, a.ImageSRS, a.UnitsSRS, a.MapScale });
             Assert.Equal("A", Ids(_catalog.Find(new RectangleShape(540, 560, 560, 540), 0, false)));
             Assert.Empty(_catalog.Find(new RectangleShape(1, 4, 4, 1), 0, false));

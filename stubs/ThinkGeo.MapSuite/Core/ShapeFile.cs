@@ -75,7 +75,6 @@ namespace ThinkGeo.MapSuite.Core
             switch (_columnType)
             {
                 case DbfColumnType.Character: return new DbfCharacterField(_columnName, _length);
-                case DbfColumnType.Float: return new DbfFloatField(_columnName, _length, _decimalLength);
                 default: return _decimalLength == 0 ? (DbfField)new DbfNumericInt32Field(_columnName, _length) : new DbfNumericDoubleField(_columnName, _length, _decimalLength);
             }
         }
