@@ -75,7 +75,7 @@ namespace WELNEVEL.MapSuiteEx
 
         /// <summary>
         /// Environment variables are expanded first; a path that is still relative is joined to the
-        /// catalog's directory, and with no CatalogSource it stays relative to the working
+        /// catalog's full directory, and with no CatalogSource it stays relative to the working
         /// directory.
         /// </summary>
         public string ExpandImageFileName(string imageFileName)
@@ -85,7 +85,7 @@ namespace WELNEVEL.MapSuiteEx
             var expanded = imageFileName.EvaluateEnvironmentVariables();
             if (!Path.IsPathRooted(expanded) && !string.IsNullOrEmpty(CatalogSource))
             {
-                expanded = Path.Combine(Path.GetDirectoryName(CatalogSource), expanded);
+                expanded = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(CatalogSource)), expanded);
             }
             return expanded;
         }

@@ -63,6 +63,19 @@ namespace WELNEVEL.MapSuiteEx.Tests
             var item = new BasemapCatalogItem { ImageFileName = "a.tif", ImageHash = HashUtils.GetMD5AsString(image) };
             Assert.Equal(new Uri("file:///" + image + ".thumb"), catalog.GetThumbnail(item));
 
+            // A catalogue named by a relative path with a folder part.
+            var local = Directory.CreateDirectory(Guid.NewGuid().ToString()).Name;
+            try
+            {
+                var localImage = Painting.SaveRaster(local, "a", 0, 0, Color.Blue);
+                File.WriteAllText(localImage + ".thumb", "thumbnail");
+                Assert.NotNull(new ShpBasemapCatalog(Path.Combine(local, "catalog.shp")).GetThumbnail(item));
+            }
+            finally
+            {
+                Directory.Delete(local, true);
+            }
+
             File.AppendAllText(image, "changed");
             Assert.Null(catalog.GetThumbnail(item));
 
