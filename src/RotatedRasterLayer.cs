@@ -70,7 +70,10 @@ namespace WELNEVEL.MapSuiteEx
 
             // The center of the part of the source bounds that overlaps the requested extent is
             // turned back into map coordinates. Its screen point is where the image is placed.
-            PointShape center = sourceLayerExtent.GetIntersection(requestedTargetExtent).GetCenterPoint();
+            // Where they don't overlap, there is nothing to draw.
+            RectangleShape overlap = sourceLayerExtent.GetIntersection(requestedTargetExtent);
+            if (overlap == null) return;
+            PointShape center = overlap.GetCenterPoint();
             center = (PointShape)Projection.ConvertToExternalProjection(center);
             ScreenPointF centerScreen = ExtentHelper.ToScreenCoordinate(extent, center, canvas.Width, canvas.Height);
             // Draws at that screen point with the image's own pixel size, rotated by

@@ -95,6 +95,9 @@ namespace WELNEVEL.MapSuiteEx.Tests
             Assert.True(Painting.IsRed(bitmap.GetPixel(8, 92)));
             Assert.True(Painting.IsBlue(bitmap.GetPixel(8, 8)));
             Assert.True(Painting.IsBlue(bitmap.GetPixel(92, 92)));
+            // Panned away from the raster, nothing is drawn.
+            bitmap = Painting.Draw(new RectangleShape(500, 600, 600, 500), c => layer.Draw(c, new Collection<SimpleCandidate>()));
+            Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(50, 50).ToArgb());
         }
     }
 }
