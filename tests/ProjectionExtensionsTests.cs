@@ -36,6 +36,7 @@ namespace WELNEVEL.MapSuiteEx.Tests
             Assert.Equal(3857, projected.SRS);
             Assert.Equal(1113194.91, projected.X, 2);
             Assert.Equal(3857, point.Project(4326, 3857).SRS);
+            Assert.Equal(1113194.91, new TPointShape(new PointShape(10, 50), 0).Project(4326, 3857).X, 2);
         }
 
         [Fact]

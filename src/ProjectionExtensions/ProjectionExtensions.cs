@@ -92,7 +92,7 @@ namespace WELNEVEL.MapSuiteEx.ProjectionExtensions
         /// <param name="toSRS">The destination spatial reference id.</param>
         public static TPointShape Project(this TPointShape point, int fromSRS, int toSRS)
         {
-            return Singleton<CachedProjection>.Instance.Project(point, toSRS);
+            return Singleton<CachedProjection>.Instance.Project(new TPointShape(point, fromSRS), toSRS);
         }
 
         /// <summary>
