@@ -131,7 +131,9 @@ namespace WELNEVEL.MapSuiteEx.Styles
                     }
                     catch
                     {
-                        mapW = DecimalDegreesHelper.GetDistanceFromDecimalDegrees(180, 90, -180, 90, DistanceUnit.Meter);
+                        // The whole world: the equator, as twice the half from -180 to 0, since -180
+                        // and 180 meet.
+                        mapW = 2 * DecimalDegreesHelper.GetDistanceFromDecimalDegrees(-180, 0, 0, 0, DistanceUnit.Meter);
                         mapH = DecimalDegreesHelper.GetDistanceFromDecimalDegrees(180, 90, 180, -90, DistanceUnit.Meter);
                     }
                 }

@@ -139,7 +139,9 @@ namespace WELNEVEL.MapSuiteEx.Styles
 					}
 					catch
 					{
-						width = DecimalDegreesHelper.GetDistanceFromDecimalDegrees(180, 90, -180, 90, DistanceUnit.Meter);
+						// The whole world: the equator, as twice the half from -180 to 0, since -180
+						// and 180 meet.
+						width = 2 * DecimalDegreesHelper.GetDistanceFromDecimalDegrees(-180, 0, 0, 0, DistanceUnit.Meter);
 						height = DecimalDegreesHelper.GetDistanceFromDecimalDegrees(180, 90, 180, -90, DistanceUnit.Meter);
 					}
 					finally
