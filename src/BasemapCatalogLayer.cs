@@ -15,7 +15,7 @@ namespace WELNEVEL.MapSuiteEx
 
         /// <summary>
         /// Rasters opened while drawing are kept by ImageId so they are reused across redraws, and
-        /// closed once their items leave the view.
+        /// closed once their items leave the view or the layer is closed.
         /// </summary>
         private Dictionary<string, RasterLayer> _openedRasters = new Dictionary<string, RasterLayer>();
 
@@ -107,6 +107,8 @@ namespace WELNEVEL.MapSuiteEx
 
         protected override void CloseCore()
         {
+            // Closes every cached raster; the next draw opens what it needs again.
+            CloseOutscopedRasters(Enumerable.Empty<BasemapCatalogItem>());
             this.BasemapCatalog.Close();
             base.CloseCore();
         }

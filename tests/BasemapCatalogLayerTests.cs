@@ -56,6 +56,12 @@ namespace WELNEVEL.MapSuiteEx.Tests
 
             Draw(new RectangleShape(1000, 100, 1100, 0));
             Assert.True(Painting.IsGreen(Draw(overA).GetPixel(50, 50)));
+
+            // Closing the layer lets go of its rasters, so the next draw reads the file again.
+            Painting.SaveRaster(Folder, "a", 0, 0, Color.Blue);
+            _layer.Close();
+            _layer.Open();
+            Assert.True(Painting.IsBlue(Draw(overA).GetPixel(50, 50)));
         }
 
         [Fact]
