@@ -151,32 +151,39 @@ namespace WELNEVEL.MapSuiteEx
             {
                 Feature feature;
                 var featureSource = new ShapeFileFeatureSource(CatalogSource, ShapeFileReadWriteMode.ReadWrite);
-                featureSource.Open();
-                var features = featureSource.GetFeaturesByColumnValue("IMG_ID", item.ImageId);
-                featureSource.BeginTransaction();
-                if(features == null || features.Count == 0)
+                try
                 {
-                    feature = FeatureFromBasemapCatalogItem(item);
-                    featureSource.AddFeature(feature);
+                    featureSource.Open();
+                    var features = featureSource.GetFeaturesByColumnValue("IMG_ID", item.ImageId);
+                    featureSource.BeginTransaction();
+                    if(features == null || features.Count == 0)
+                    {
+                        feature = FeatureFromBasemapCatalogItem(item);
+                        featureSource.AddFeature(feature);
+                    }
+                    else if (features.Count > 0)
+                    {
+                        feature = features.FirstOrDefault();
+                        // Builds a new Feature rather than changing the one that was read. Its
+                        // ColumnValues start empty, so the Add calls in
+                        // MapFeatureFromBasemapCatalogItem do not hit duplicate keys.
+                        feature = new Feature(item.RegionWkt, feature.Id);
+                        MapFeatureFromBasemapCatalogItem(item, feature);
+                        featureSource.UpdateFeature(feature);
+                    }
+                    featureSource.CommitTransaction();
                 }
-                else if (features.Count > 0)
+                finally
                 {
-                    feature = features.FirstOrDefault();
-                    // Builds a new Feature rather than changing the one that was read. Its
-                    // ColumnValues start empty, so the Add calls in
-                    // MapFeatureFromBasemapCatalogItem do not hit duplicate keys.
-                    feature = new Feature(item.RegionWkt, feature.Id);
-                    MapFeatureFromBasemapCatalogItem(item, feature);
-                    featureSource.UpdateFeature(feature);
+                    featureSource.Close();
                 }
-                featureSource.CommitTransaction();
-                featureSource.Close();
             }
         }
 
         /// <summary>
-        /// Deletes only the first row whose IMG_ID matches. FeatureFromBasemapCatalogItem runs
-        /// first, so an item without RegionWkt throws before the file is opened.
+        /// Deletes only the first row whose IMG_ID matches, and nothing when none does.
+        /// FeatureFromBasemapCatalogItem runs first, so an item without RegionWkt throws before the
+        /// file is opened.
         /// </summary>
         public override void RemoveBasemapCatalogueItem(BasemapCatalogItem item)
         {
@@ -188,7 +195,7 @@ namespace WELNEVEL.MapSuiteEx
                 featureSource.BeginTransaction();
                 var features = featureSource.GetFeaturesByColumnValue("IMG_ID", item.ImageId);
                 var originalFeature = features.FirstOrDefault();
-                featureSource.DeleteFeature(originalFeature.Id);
+                if (originalFeature != null) featureSource.DeleteFeature(originalFeature.Id);
                 featureSource.CommitTransaction();
                 featureSource.Close();
             }
@@ -220,25 +227,30 @@ namespace WELNEVEL.MapSuiteEx
                 throw new DirectoryNotFoundException("The path containing the image files could not be found.");
             ShapeFileFeatureSource.CreateShapeFile(ShapeFileType.Polygon, catalogFile, CATALOG_COLUMNS, Encoding.GetEncoding(1252), OverwriteMode.Overwrite);
             var featureSource = new ShapeFileFeatureSource(catalogFile, ShapeFileReadWriteMode.ReadWrite);
-            featureSource.Open();
-            var xmlFiles = Directory.GetFiles(sourcePath, "*.xml");
-            foreach ( var xmlFile in xmlFiles)
+            try
             {
-                var basemapItem = BasemapCatalogItem.ReadFromFile(xmlFile);
-                // Environment variables are expanded only for the rooted-path test. The stored
-                // name keeps them unexpanded.
-                if (!Path.IsPathRooted(basemapItem.ImageFileName.ExpandEnvironmentVariables()))
+                featureSource.Open();
+                var xmlFiles = Directory.GetFiles(sourcePath, "*.xml");
+                foreach ( var xmlFile in xmlFiles)
                 {
-                    var imagePath = Path.Combine(Path.GetDirectoryName(xmlFile), basemapItem.ImageFileName);
-                    basemapItem.ImageFileName = imagePath.MakeRelativePath(catalogFile);
+                    var basemapItem = BasemapCatalogItem.ReadFromFile(xmlFile);
+                    // Environment variables are expanded only for the rooted-path test. The stored
+                    // name keeps them unexpanded.
+                    if (!Path.IsPathRooted(basemapItem.ImageFileName.ExpandEnvironmentVariables()))
+                    {
+                        var imagePath = Path.Combine(Path.GetDirectoryName(xmlFile), basemapItem.ImageFileName);
+                        basemapItem.ImageFileName = imagePath.MakeRelativePath(catalogFile);
+                    }
+                    var basemapFeature = FeatureFromBasemapCatalogItem(basemapItem);
+                    featureSource.BeginTransaction();
+                    featureSource.AddFeature(basemapFeature);
+                    featureSource.CommitTransaction();
                 }
-                var basemapFeature = FeatureFromBasemapCatalogItem(basemapItem);
-                featureSource.BeginTransaction();
-                featureSource.AddFeature(basemapFeature);
-                featureSource.CommitTransaction();
             }
-
-            featureSource.Close();
+            finally
+            {
+                featureSource.Close();
+            }
         }
 
         /// <summary>

@@ -172,6 +172,8 @@ namespace WELNEVEL.MapSuiteEx.Tests
         {
             _catalog.RemoveBasemapCatalogueItem(Get("B"));
             Assert.Equal("A,C,D", Ids(_catalog.FindAll().OrderBy(i => i.ImageId)));
+            _catalog.RemoveBasemapCatalogueItem(Item("Z", 0, 0, 1, 1, 0, "", "", "", "z.tif"));
+            Assert.Equal("A,C,D", Ids(_catalog.FindAll().OrderBy(i => i.ImageId)));
         }
 
         [Fact]
