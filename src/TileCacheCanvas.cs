@@ -72,7 +72,9 @@ namespace WELNEVEL.MapSuiteEx
 					for (int c = 0; c < _tc.ColCount; c++)
 					{
 						_destRect.X = x;
-						dc.DrawImage((BitmapImage)tiles[c].Image, _destRect);
+						// A tile without a bitmap image is left blank; the others are still drawn.
+						var image = tiles[c].Image as BitmapImage;
+						if (image != null) dc.DrawImage(image, _destRect);
 						x += _initialDestRectWidth;
 					}
 					y += _initialDestRectHeight;
@@ -80,7 +82,7 @@ namespace WELNEVEL.MapSuiteEx
 			}
 			catch (Exception ex)
 			{
-				// A bad tile stops the rest of the frame, and the error is only logged.
+				// Any other error stops the rest of the frame, and is only logged.
 				logger.ErrorException(ex.Message, ex);
 			}
 		}
