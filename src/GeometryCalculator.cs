@@ -20,9 +20,9 @@ namespace WELNEVEL.MapSuiteEx
             double angle = 0;
             // Division by zero gives an infinite or NaN value when the X values are equal, but
             // that case is handled by the vertical branch instead.
-            double x2x1ProportionOriginal = (point2.Y - point1.Y) / (point2.X - point1.X);
+            double slope = (point2.Y - point1.Y) / (point2.X - point1.X);
 
-            double atan = Math.Atan(x2x1ProportionOriginal);
+            double atan = Math.Atan(slope);
 
             // Example: point2 at (1,1) from the origin gives atan 45 degrees and an angle of 45.
             // Results are compass bearings from 0 (up) clockwise, in the range 0 to 360.
