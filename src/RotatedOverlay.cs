@@ -68,10 +68,9 @@ namespace WELNEVEL.MapSuiteEx
 
         protected override void DrawCore(RectangleShape targetExtent, OverlayRefreshType overlayRefreshType)
         {
-            RectangleShape tatgetExtentCopy = targetExtent;
             // Same extent size, moved so its center is the center of the target extent after
             // conversion to the internal projection.
-            tatgetExtentCopy = ExtentHelper.CenterAt(targetExtent, projection.ConvertToInternalProjection(targetExtent).GetCenterPoint(), (float)MapArguments.ActualWidth, (float)MapArguments.ActualHeight);
+            RectangleShape targetExtentCopy = ExtentHelper.CenterAt(targetExtent, projection.ConvertToInternalProjection(targetExtent).GetCenterPoint(), (float)MapArguments.ActualWidth, (float)MapArguments.ActualHeight);
 
             if (_isRotated)
             {
@@ -96,7 +95,7 @@ namespace WELNEVEL.MapSuiteEx
                 // first.
                 _translateTransform.Y = 0;
                 RefreshMatrix();
-                base.DrawCore(tatgetExtentCopy, overlayRefreshType);
+                base.DrawCore(targetExtentCopy, overlayRefreshType);
             }
         }
 

@@ -58,10 +58,8 @@ namespace WELNEVEL.MapSuiteEx
             RectangleShape extent = canvas.CurrentWorldExtent;
             RectangleShape sourceLayerExtent = this.SourceLayer.GetBoundingBox();
 
-            RectangleShape requestedTargetExtent = extent;
-            // The first assignment is overwritten here. The extent that is used is the visible
-            // extent in the projection's internal frame.
-            requestedTargetExtent = Projection.ConvertToInternalProjection(extent);
+            // The extent that is used is the visible extent in the projection's internal frame.
+            RectangleShape requestedTargetExtent = Projection.ConvertToInternalProjection(extent);
 
             // The requested extent measured in pixels at the canvas's current scale. Fetching the
             // image at this size keeps its resolution matched to the map.
@@ -78,7 +76,7 @@ namespace WELNEVEL.MapSuiteEx
             ScreenPointF centerScreen = ExtentHelper.ToScreenCoordinate(extent, center, canvas.Width, canvas.Height);
             // Draws at that screen point with the image's own pixel size, rotated by
             // Projection.Angle.
-            canvas.DrawScreenImage(geoImage, centerScreen.X, centerScreen.Y, (float)geoImage.GetWidth(), (float)geoImage.GetHeight(), DrawingLevel.LevelOne, 0f, 0, (float)Projection.Angle);
+            canvas.DrawScreenImage(geoImage, centerScreen.X, centerScreen.Y, geoImage.GetWidth(), geoImage.GetHeight(), DrawingLevel.LevelOne, 0f, 0, (float)Projection.Angle);
         }
     }
 }
