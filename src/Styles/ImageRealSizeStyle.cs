@@ -140,12 +140,12 @@ namespace WELNEVEL.MapSuiteEx.Styles
                 else
                 {
                     // Any unit other than feet is taken as metres.
-                    DistanceUnit TempDistanceUnit = DistanceUnit.Meter;
+                    DistanceUnit mapDistanceUnit = DistanceUnit.Meter;
 
                     if (mapUnit == GeographyUnit.Feet)
-                        TempDistanceUnit = DistanceUnit.Feet;
-                    mapW = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Width, TempDistanceUnit, DistanceUnit.Meter);
-                    mapH = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Height, TempDistanceUnit, DistanceUnit.Meter);
+                        mapDistanceUnit = DistanceUnit.Feet;
+                    mapW = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Width, mapDistanceUnit, DistanceUnit.Meter);
+                    mapH = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Height, mapDistanceUnit, DistanceUnit.Meter);
                 }
 
                 // Pixels = ground metres × pixels per metre. For example, a 500 m image on a 1000
@@ -160,8 +160,8 @@ namespace WELNEVEL.MapSuiteEx.Styles
                     if (!string.IsNullOrEmpty(AngleColumnName) && feature.ColumnValues.ContainsKey(AngleColumnName))
                          angle = feature.ColumnValues[AngleColumnName].ParseDouble(0);
 
-                    var wkt = feature.GetWellKnownType();
-                    if (wkt == WellKnownType.Point || wkt == WellKnownType.Multipoint)
+                    var type = feature.GetWellKnownType();
+                    if (type == WellKnownType.Point || type == WellKnownType.Multipoint)
                     {
                         PointShape point = new PointShape(feature.GetWellKnownBinary());
                         // The feature angle is subtracted, so it turns the image the opposite way

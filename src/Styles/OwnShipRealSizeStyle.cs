@@ -144,23 +144,20 @@ namespace WELNEVEL.MapSuiteEx.Styles
 						width = 2 * DecimalDegreesHelper.GetDistanceFromDecimalDegrees(-180, 0, 0, 0, DistanceUnit.Meter);
 						height = DecimalDegreesHelper.GetDistanceFromDecimalDegrees(180, 90, 180, -90, DistanceUnit.Meter);
 					}
-					finally
-					{
-					}
 				}
 				else
 				{
-					DistanceUnit convert = DistanceUnit.Meter;
-					if (MapUnit == GeographyUnit.Feet) convert = DistanceUnit.Feet;
-					width = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Width, convert, DistanceUnit.Meter);
-					height = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Height, convert, DistanceUnit.Meter);
+					DistanceUnit mapDistanceUnit = DistanceUnit.Meter;
+					if (MapUnit == GeographyUnit.Feet) mapDistanceUnit = DistanceUnit.Feet;
+					width = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Width, mapDistanceUnit, DistanceUnit.Meter);
+					height = Conversion.ConvertMeasureUnits(canvas.CurrentWorldExtent.Height, mapDistanceUnit, DistanceUnit.Meter);
 				}
 
 				// Pixel size of the picture is its real size over the metres the view spans, times
 				// the canvas size. A 100 m ship in a 1000 m wide view on an 800 px canvas is 80 px
 				// wide.
-				float right = (float)(imageWidth * canvas.Width / width);
-				float down = (float)(imageHeight * canvas.Height / height);
+				float pixelWidth = (float)(imageWidth * canvas.Width / width);
+				float pixelHeight = (float)(imageHeight * canvas.Height / height);
 
 				foreach (var feature in features)
 				{
@@ -173,21 +170,21 @@ namespace WELNEVEL.MapSuiteEx.Styles
 						// The rotation is the negated course plus OffsetAngle, with 360 added so
 						// the sum stays positive for courses up to 360. OffsetAngle corrects for
 						// the direction the bow faces in the image file.
-						canvas.DrawWorldImage(Image, point.X, point.Y, right, down, DrawingLevel.LevelOne, 0, 0, OffsetAngle + 360 - (float)angle);
+						canvas.DrawWorldImage(Image, point.X, point.Y, pixelWidth, pixelHeight, DrawingLevel.LevelOne, 0, 0, OffsetAngle + 360 - (float)angle);
 
-						var shpH = (PointShape)point.CloneDeep();
+						var headingPoint = (PointShape)point.CloneDeep();
 						// HeadingLineLength is added in map units here, so this line scales with
 						// zoom, unlike OwnShipStyle where it is in pixels.
-						shpH.TranslateByOffset(HeadingLineLength, 0);
-						var aH = ExtentHelper.ToScreenCoordinate(canvas.CurrentWorldExtent, shpH, canvas.Width, canvas.Height);
+						headingPoint.TranslateByOffset(HeadingLineLength, 0);
+						var headingOnScreen = ExtentHelper.ToScreenCoordinate(canvas.CurrentWorldExtent, headingPoint, canvas.Width, canvas.Height);
 
-						var a1 = ExtentHelper.ToScreenCoordinate(canvas.CurrentWorldExtent, point, canvas.Width, canvas.Height);
+						var pointOnScreen = ExtentHelper.ToScreenCoordinate(canvas.CurrentWorldExtent, point, canvas.Width, canvas.Height);
 						// The screen distance of the offset point gives the line length in pixels,
 						// which is then turned like a compass bearing, 0 up and clockwise.
-						var da = Math.Abs(a1.X - aH.X);
-						var lX = da * Math.Sin(angle.DegreesToRadians());
-						var lY = da * Math.Cos(angle.DegreesToRadians());
-						var pt = new ScreenPointF(a1.X + (float)lX, a1.Y - (float)lY);
+						var lineLength = Math.Abs(pointOnScreen.X - headingOnScreen.X);
+						var offsetX = lineLength * Math.Sin(angle.DegreesToRadians());
+						var offsetY = lineLength * Math.Cos(angle.DegreesToRadians());
+						var pt = new ScreenPointF(pointOnScreen.X + (float)offsetX, pointOnScreen.Y - (float)offsetY);
 						PointShape worldPoint = ExtentHelper.ToWorldCoordinate(canvas.CurrentWorldExtent, pt, canvas.Width, canvas.Height);
 						Vertex result = new Vertex(worldPoint);
 						var line = new LineShape(new Vertex[] { new Vertex(point), result });

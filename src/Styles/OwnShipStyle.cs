@@ -95,14 +95,14 @@ namespace WELNEVEL.MapSuiteEx.Styles
 
 					// The heading line is built in screen pixels, so its length stays the same at
 					// every zoom level, then is turned back into world coordinates for drawing.
-					var xy = ExtentHelper.ToScreenCoordinate(canvas.CurrentWorldExtent, point, canvas.Width, canvas.Height);
-					var lY = (HeadingLineLength) * Math.Sin((angle).DegreesToRadians());
-					var lX = (HeadingLineLength) * Math.Cos((angle).DegreesToRadians());
+					var pointOnScreen = ExtentHelper.ToScreenCoordinate(canvas.CurrentWorldExtent, point, canvas.Width, canvas.Height);
+					var offsetX = HeadingLineLength * Math.Sin(angle.DegreesToRadians());
+					var offsetY = HeadingLineLength * Math.Cos(angle.DegreesToRadians());
 					// Angle is a compass bearing: 0 points up and values grow clockwise, so the
 					// sine feeds X and the cosine is subtracted from Y because screen Y grows
 					// downward. With length 50 and 90 degrees, the end lies 50 pixels to the
 					// right.
-					var pt = new ScreenPointF(xy.X + (float)lY, xy.Y - (float)lX);
+					var pt = new ScreenPointF(pointOnScreen.X + (float)offsetX, pointOnScreen.Y - (float)offsetY);
 					PointShape worldPoint = ExtentHelper.ToWorldCoordinate(canvas.CurrentWorldExtent, pt, canvas.Width, canvas.Height);
 					Vertex result = new Vertex(worldPoint);
 					var line = new LineShape(new Vertex[] { new Vertex(point), result });
