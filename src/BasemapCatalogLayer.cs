@@ -94,9 +94,7 @@ namespace WELNEVEL.MapSuiteEx
                 throw new ArgumentNullException("BasemapCatalog");
 
             // A deep clone is returned so callers cannot change the catalog's own extent.
-            var clone = (RectangleShape)this.BasemapCatalog.GetBoundingBox().CloneDeep();
-
-            return clone;
+            return (RectangleShape)this.BasemapCatalog.GetBoundingBox().CloneDeep();
         }
 
         protected override void OpenCore()
@@ -122,8 +120,8 @@ namespace WELNEVEL.MapSuiteEx
                 RectangleShape extent = canvas.CurrentWorldExtent;
                 double scale = canvas.CurrentScale;
                 // Only items that intersect the visible extent and match the scale are drawn.
-                var imageCatalogs = BasemapCatalog.Find(extent, scale, true);
-                foreach (var item in imageCatalogs)
+                var catalogItems = BasemapCatalog.Find(extent, scale, true);
+                foreach (var item in catalogItems)
                 {
                     try
                     {
@@ -146,7 +144,7 @@ namespace WELNEVEL.MapSuiteEx
                     }
                 }
                 // Runs after drawing so that rasters still in view stay open.
-                CloseOutscopedRasters(imageCatalogs);
+                CloseOutscopedRasters(catalogItems);
             }
             catch (Exception ex)
             {

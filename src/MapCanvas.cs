@@ -15,13 +15,10 @@ namespace WELNEVEL.MapSuiteEx
     public class MapCanvas :
         Canvas
     {
-
-        // Methods
         public MapCanvas()
         {
         }
 
-        // Properties
         public ThinkGeo.MapSuite.WpfDesktopEdition.Overlay Overlay { get; set; }
 
         public ThinkGeo.MapSuite.WpfDesktopEdition.MapArguments MapArguments
@@ -62,8 +59,7 @@ namespace WELNEVEL.MapSuiteEx
 
 		public static TPointShape GetPosition(DependencyObject dependencyObject)
 		{
-            TPointShape result = (TPointShape)dependencyObject.GetValue(PositionProperty);
-			return result;
+			return (TPointShape)dependencyObject.GetValue(PositionProperty);
 		}
 
 		public static void SetPosition(DependencyObject dependencyObject, TPointShape location)
@@ -101,8 +97,7 @@ namespace WELNEVEL.MapSuiteEx
 
 		public static PositionOrigin GetPositionOrigin(DependencyObject dependencyObject)
 		{
-			var result = (PositionOrigin)dependencyObject.GetValue(PositionOriginProperty);
-			return result;
+			return (PositionOrigin)dependencyObject.GetValue(PositionOriginProperty);
 		}
 
 		public static void SetPositionOrigin(DependencyObject dependencyObject, PositionOrigin positionOrigin)

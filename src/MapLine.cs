@@ -15,7 +15,7 @@ namespace WELNEVEL.MapSuiteEx
     {
         LineGeometry linegeo = new LineGeometry();
         
-        public MapLine() { ; }
+        public MapLine() { }
 
         public MapLine(double x1, double y1, double x2, double y2)
         {
