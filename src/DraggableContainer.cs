@@ -98,10 +98,10 @@ namespace WELNEVEL.MapSuiteEx
 
 				// Example: the mouse moves from (100,50) to (110,45) and the element is at screen
 				// (300,200), so the new screen point is (310,195).
-				var diff = new PointShape(
+				var newScreenPoint = new PointShape(
 					pos.X - _previousLocation.X + pointShape.X,
 					pos.Y - _previousLocation.Y + pointShape.Y);
-				var worldPos = mapArgs.ToWorldCoordinate(diff);
+				var worldPos = mapArgs.ToWorldCoordinate(newScreenPoint);
 
 				// The result is converted back from the canvas SRS so that Position keeps its own
 				// SRS.

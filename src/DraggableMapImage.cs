@@ -63,10 +63,10 @@ namespace WELNEVEL.MapSuiteEx
                 MapArguments mapArgs = canvas.MapArguments;
 				var pointShape = mapArgs.ToScreenCoordinate(Position.Project(canvas.CurrentSRS));
 
-				var diff = new PointShape(
+				var newScreenPoint = new PointShape(
 					pos.X - _previousLocation.X + pointShape.X,
 					pos.Y - _previousLocation.Y + pointShape.Y);
-				var worldPos = mapArgs.ToWorldCoordinate(diff);
+				var worldPos = mapArgs.ToWorldCoordinate(newScreenPoint);
 
                 // The screen offset becomes world coordinates in the canvas SRS and is then
                 // projected back to the Position's own SRS.

@@ -203,17 +203,17 @@ namespace WELNEVEL.MapSuiteEx
 
         public override RectangleShape GetBoundingBox()
         {
-            RectangleShape rectange;
+            RectangleShape boundingBox;
             lock (_writeLocker)
             {
                 var featureSource = new ShapeFileFeatureSource(CatalogSource);
                 featureSource.Open();
 
-                rectange = featureSource.GetBoundingBox();
+                boundingBox = featureSource.GetBoundingBox();
 
                 featureSource.Close();
             }
-            return rectange;
+            return boundingBox;
         }
 
         /// <summary>

@@ -33,9 +33,9 @@ namespace WELNEVEL.MapSuiteEx.ProjectionExtensions
             // The private raw-coordinate helper does the projection. Its X and Y are then copied
             // back onto the same PointShape, so every other holder of that reference sees the new
             // values. For this reason the method extends an instance and cannot take a literal.
-            var buffer = Project(fromSRS, toSRS, p.X, p.Y);
-            p.X = buffer.X;
-            p.Y = buffer.Y;
+            var projected = Project(fromSRS, toSRS, p.X, p.Y);
+            p.X = projected.X;
+            p.Y = projected.Y;
         }
 
         /// <summary>
