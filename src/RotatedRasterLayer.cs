@@ -60,6 +60,10 @@ namespace WELNEVEL.MapSuiteEx
 
             // The extent that is used is the visible extent in the projection's internal frame.
             RectangleShape requestedTargetExtent = Projection.ConvertToInternalProjection(extent);
+            // Where the source bounds don't overlap the requested extent, there is nothing to
+            // fetch or draw.
+            RectangleShape overlap = sourceLayerExtent.GetIntersection(requestedTargetExtent);
+            if (overlap == null) return;
 
             // The requested extent measured in pixels at the canvas's current scale. Fetching the
             // image at this size keeps its resolution matched to the map.
@@ -68,9 +72,6 @@ namespace WELNEVEL.MapSuiteEx
 
             // The center of the part of the source bounds that overlaps the requested extent is
             // turned back into map coordinates. Its screen point is where the image is placed.
-            // Where they don't overlap, there is nothing to draw.
-            RectangleShape overlap = sourceLayerExtent.GetIntersection(requestedTargetExtent);
-            if (overlap == null) return;
             PointShape center = overlap.GetCenterPoint();
             center = (PointShape)Projection.ConvertToExternalProjection(center);
             ScreenPointF centerScreen = ExtentHelper.ToScreenCoordinate(extent, center, canvas.Width, canvas.Height);
